@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RokuroW
+{
+    public partial class App : Application
+    {
+    }
+}
