@@ -631,23 +631,38 @@ namespace RokuroW
                 // ファイル変更
                 string tmp = dlg.FileName.Substring(dlg.FileName.LastIndexOf("\\")+1);
                 // The shape name is the file name up to its first dot, so "a.b.rok" is shown as
-                // "a".
-                tmp = tmp.Substring(0, tmp.IndexOf("."));
-                sbItem.Content = "図形：" + tmp;
+                // "a". A name without a dot is kept whole.
+                if (tmp.Contains(".")) tmp = tmp.Substring(0, tmp.IndexOf("."));
                 System.IO.StreamReader file = new System.IO.StreamReader(
                     dlg.FileName, Encoding.UTF8);
                 int setnum = 0;
-                // Each line holds one "x,y" pair. The count is limited by the pMAX-sized arrays,
-                // and a line without a comma or with a bad number throws.
-                while (!file.EndOfStream)
+                double[] newX = new double[pMAX], newY = new double[pMAX];
+                // Each line holds one "x,y" pair. The points are read into new arrays, so a file
+                // with more than pMAX lines, or a line without a comma or with a bad number, is
+                // refused and the current shape stays.
+                try
                 {
-                    tmp = file.ReadLine();
-                    pX[setnum] = double.Parse(tmp.Substring(0, tmp.IndexOf(",")));
-                    pY[setnum] = double.Parse(tmp.Substring(tmp.IndexOf(",") + 1));
-                    setnum++;
+                    while (!file.EndOfStream)
+                    {
+                        string line = file.ReadLine();
+                        newX[setnum] = double.Parse(line.Substring(0, line.IndexOf(",")));
+                        newY[setnum] = double.Parse(line.Substring(line.IndexOf(",") + 1));
+                        setnum++;
+                    }
                 }
+                catch (Exception)
+                {
+                    MessageBox.Show("図形データを読み込めませんでした。", "ERROR", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+                finally
+                {
+                    file.Close();
+                }
+                sbItem.Content = "図形：" + tmp;
+                pX = newX;
+                pY = newY;
                 pSet = setnum;
-                file.Close();
 
                 this.scrollBar1.Value = 0;
                 this.InitCanvas();
@@ -816,24 +831,31 @@ namespace RokuroW
                 Properties.Settings.Default.CanvasColor = toColor((SolidColorBrush)cfwin.btnCanvasColor.Background);
 
                 // 傾斜度
-                int num = int.Parse(cfwin.tbDimRate.Text);
+                int num;
+                if (!int.TryParse(cfwin.tbDimRate.Text, out num)) num = Properties.Settings.Default.DimRate;
                 // The tilt is held to 0–80, the same range as scrollBar2, and the zoom to 10–30,
-                // the same range as slDX.
+                // the same range as slDX. Text that is not a number keeps the stored value.
                 if (num < 0) num = 0;
                 if (num > 80) num = 80;
                 Properties.Settings.Default.DimRate = num;
 
                 // 拡大率
-                num = int.Parse(cfwin.tbDX.Text);
+                if (!int.TryParse(cfwin.tbDX.Text, out num)) num = Properties.Settings.Default.dX;
                 if (num < 10) num = 10;
                 if (num > 30) num = 30;
                 Properties.Settings.Default.dX = num;
 
                 // タイマー
-                Properties.Settings.Default.Timer = int.Parse(cfwin.tbTimer.Text);
+                // A negative interval would throw at the next start, so it is raised to 0.
+                if (!int.TryParse(cfwin.tbTimer.Text, out num)) num = Properties.Settings.Default.Timer;
+                if (num < 0) num = 0;
+                Properties.Settings.Default.Timer = num;
 
                 // 360分割数
-                Properties.Settings.Default.Split360 = int.Parse(cfwin.tbSplit360.Text);
+                // The angle steps divide by this count, so it is at least 1.
+                if (!int.TryParse(cfwin.tbSplit360.Text, out num)) num = Properties.Settings.Default.Split360;
+                if (num < 1) num = 1;
+                Properties.Settings.Default.Split360 = num;
 
                 // 再描画
                 this.CanvasRedraw();
