@@ -121,12 +121,10 @@ namespace RokuroW
             // 60.
             if (pSet <= 1) return;
 
-            double[] pxList = pX;
-            double[] pyList = pY;
             int pCount = pSet;
 
             // Strip duplicate end point if polyline ring is closed
-            if (pCount > 1 && Math.Abs(pxList[0] - pxList[pCount - 1]) < 1e-8 && Math.Abs(pyList[0] - pyList[pCount - 1]) < 1e-8)
+            if (pCount > 1 && Math.Abs(pX[0] - pX[pCount - 1]) < 1e-8 && Math.Abs(pY[0] - pY[pCount - 1]) < 1e-8)
                 pCount -= 1;
 
             MeshGeometry3D mesh = new MeshGeometry3D();
@@ -145,9 +143,9 @@ namespace RokuroW
                 {
                     // The absolute value means points on either side of the axis sweep to the same
                     // radius. The profile's y becomes height along Y.
-                    double r = Math.Abs(pxList[pi]);
-                    double zv = pyList[pi];
-                    Point3D p = new Point3D(r * c, zv, r * s);
+                    double r = Math.Abs(pX[pi]);
+                    double y = pY[pi];
+                    Point3D p = new Point3D(r * c, y, r * s);
                     pts.Add(p);
                     double d = Math.Sqrt(p.X * p.X + p.Y * p.Y + p.Z * p.Z);
                     if (d > maxPtDist) maxPtDist = d;
@@ -156,14 +154,12 @@ namespace RokuroW
                 }
             }
 
-            int stride = pCount;
-
             // Create triangles for the lateral surface
             for (int si = 0; si < slices; si++)
             {
-                int baseA = si * stride;
+                int baseA = si * pCount;
                 // The modulo joins the last slice back to slice 0 and closes the seam.
-                int baseB = ((si + 1) % slices) * stride;
+                int baseB = ((si + 1) % slices) * pCount;
 
                 for (int pi = 0; pi < pCount; pi++)
                 {
@@ -240,10 +236,10 @@ namespace RokuroW
         {
             Vector3D a = pts[ia].ToVector3D();
             Vector3D b = pts[ib].ToVector3D();
-            Vector3D d = pts[ic].ToVector3D();
+            Vector3D c = pts[ic].ToVector3D();
             // WPF 3D座標系での三角形の後向き法線計算
             Vector3D ab = b - a;
-            Vector3D ac = d - a;
+            Vector3D ac = c - a;
             Vector3D tri = Vector3D.CrossProduct(ab, ac);
             norms[ia] = norms[ia] + tri;
             norms[ib] = norms[ib] + tri;
@@ -265,7 +261,7 @@ namespace RokuroW
             if (scale != 1.0)
             {
                 // radius = cam distance; dividing increases zoom for scale>1
-                radius = radius / (scale);
+                radius = radius / scale;
                 // Example: a pinch scale of 2 halves 60 to 30. The result is held to 5..1000.
                 if (radius < 5) radius = 5;
                 if (radius > 1000) radius = 1000;
@@ -344,7 +340,7 @@ namespace RokuroW
                 double deltaX = currentPos.X - lastPos.X;
 
                 // 視点を中心とした回転
-                double rotat = deltaX * 0.2;
+                double rotDeg = deltaX * 0.2;
 
                 // ロール軸はカメラの視線方向
                 Vector3D axis = camera.LookDirection;
@@ -352,7 +348,7 @@ namespace RokuroW
                     axis.Normalize();
 
                 // ロール回転を計算
-                Quaternion q = new Quaternion(axis, rotat);
+                Quaternion q = new Quaternion(axis, rotDeg);
                 Matrix3D m = new Matrix3D();
                 m.Rotate(q);
                 
