@@ -167,7 +167,7 @@ namespace RokuroW
             sbDimrate.Content = "傾倒度：" + DimRate.ToString() + "%" ;
             // Setting the scrollbar raises scrollBar2_ValueChanged. The status text still reads
             // "未設定" at this point, so that handler returns without drawing.
-            scrollBar2.Value = (double)DimRate;
+            scrollBar2.Value = DimRate;
 
             // dX（定数）
             slDX.Value = Properties.Settings.Default.dX;
@@ -203,10 +203,10 @@ namespace RokuroW
         private System.Drawing.Color toColor(System.Windows.Media.SolidColorBrush brush)
         {
             System.Drawing.Color color = System.Drawing.Color.FromArgb(
-                (int)(brush.Color.A),
-                (int)(brush.Color.R),
-                (int)(brush.Color.G),
-                (int)(brush.Color.B));
+                brush.Color.A,
+                brush.Color.R,
+                brush.Color.G,
+                brush.Color.B);
             return color;
         }
 
@@ -335,9 +335,9 @@ namespace RokuroW
                     // example, radius 240 px at r = π/2 with DimRate 20 gives X = X0 and a y shift
                     // of 48 px.
                     vLine.X1 = X0 - Math.Abs(pChangeX(pX[i]) - X0) * Math.Cos(r);
-                    vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                    vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * DimRate / 100;
                     vLine.X2 = X0 - Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Cos(r);
-                    vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                    vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * DimRate / 100;
                     this.mainCanvas.Children.Add(vLine);
                 }
             }
@@ -349,9 +349,9 @@ namespace RokuroW
                     vLine.Stroke = toBrush(RokuroW.Properties.Settings.Default.BackColor);
                     vLine.StrokeThickness = 1;
                     vLine.X1 = X0 - Math.Abs(pChangeX(pX[i]) - X0) * Math.Cos(r);
-                    vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                    vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * DimRate / 100;
                     vLine.X2 = X0 - Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Cos(r);
-                    vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                    vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * DimRate / 100;
                     this.backCanvas.Children.Add(vLine);
                 }
             }
@@ -372,9 +372,9 @@ namespace RokuroW
                 vLine.Stroke = toBrush(color);
                 vLine.StrokeThickness = 1;
                 vLine.X1 = X0 - Math.Abs(pChangeX(pX[i]) - X0) * Math.Cos(r);
-                vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                vLine.Y1 = pChangeY(pY[i]) + Math.Abs(pChangeX(pX[i]) - X0) * Math.Sin(r) * DimRate / 100;
                 vLine.X2 = X0 - Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Cos(r);
-                vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * (DimRate) / 100;
+                vLine.Y2 = pChangeY(pY[(i + 1) % pSet]) + Math.Abs(pChangeX(pX[(i + 1) % pSet]) - X0) * Math.Sin(r) * DimRate / 100;
                 this.mainCanvas.Children.Add(vLine);
             }
         }
@@ -601,10 +601,10 @@ namespace RokuroW
 
             for (int ip = 0; ip < 18; ip++)
             {
-                // Here pMAX (20) serves as the angle step in degrees, so 18 points × 20 degrees
-                // cover a full circle of radius 5 centred 13 units from the axis.
-                pX[ip] = Math.Cos(ip * pMAX * Math.PI / 180) * 5 + 13;
-                pY[ip] = Math.Sin(ip * pMAX * Math.PI / 180) * 5;
+                // 18 points × 20 degrees cover a full circle of radius 5 centred 13 units from
+                // the axis.
+                pX[ip] = Math.Cos(ip * 20 * Math.PI / 180) * 5 + 13;
+                pY[ip] = Math.Sin(ip * 20 * Math.PI / 180) * 5;
             }
 
             pSet = 18;
@@ -862,7 +862,7 @@ namespace RokuroW
 
                 // ３Dビューワ分割数
                 int b;
-                if ((int.TryParse(cfwin.tbThreeDSplit.Text, out b)))
+                if (int.TryParse(cfwin.tbThreeDSplit.Text, out b))
                 {
                     // Fewer than four divisions are raised to four. Text that does not parse
                     // leaves the old value in place.
