@@ -205,7 +205,7 @@ namespace RokuroW
                 {
                     // Allowed x range is 0 to 20 inclusive, and y below is -10 to 10, the same as
                     // the grid.
-                    if (Double.TryParse(tbX.Text, out double x) == false || double.Parse(tbX.Text) < 0 || double.Parse(tbX.Text) > 20)
+                    if (Double.TryParse(tbX.Text, out double x) == false || x < 0 || x > 20)
                     {
                         tbX.Foreground = new SolidColorBrush(Colors.Red);
                         break;
@@ -220,7 +220,7 @@ namespace RokuroW
                 name = String.Format("P{0:D2}_Y", i);
                 if (this.FindName(name) is TextBox tbY)
                 {
-                    if (Double.TryParse(tbY.Text, out double y) == false || double.Parse(tbY.Text) > 10 || double.Parse(tbY.Text) < -10)
+                    if (Double.TryParse(tbY.Text, out double y) == false || y > 10 || y < -10)
                     {
                         tbY.Foreground = new SolidColorBrush(Colors.Red);
                         break;
